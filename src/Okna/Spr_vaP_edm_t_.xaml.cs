@@ -1,5 +1,4 @@
 using Známky.Data;
-using Známky.Okna.Upozornění;
 using System;
 using System.Collections.Generic;
 using System.Linq;

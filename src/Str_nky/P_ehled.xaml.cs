@@ -90,7 +90,7 @@ namespace Známky.Stránky
 				// This counts subject entries across every term, so one subject taught in two
 				// terms counts twice.
 				int počet = 0;
-				foreach (Pololetí p in data.Pololetí)
+				foreach (Data.Pololetí p in data.Pololetí)
 				{
 					počet += p.Předměty.Count;
 				}
@@ -99,7 +99,7 @@ namespace Známky.Stránky
 				øádek = new Dictionary<string, BuňkaTabulky>();
 				øádek.Add(string.Empty, new BuňkaTabulky("Známky"));
 				počet = 0;
-				foreach (Pololetí p in data.Pololetí)
+				foreach (Data.Pololetí p in data.Pololetí)
 				{
 					počet += p.Známky().Count;
 				}

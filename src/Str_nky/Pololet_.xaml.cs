@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
 using Známky.Tabulka;
-using Známky.Okna.Upozornění;
 
 namespace Známky.Stránky
 {
@@ -120,7 +119,7 @@ namespace Známky.Stránky
         {
             Okna.ZadatPololetí okno = new Okna.ZadatPololetí();
             okno.ShowInTaskbar = false;
-            okno.Owner = App.Current.MainWindow;
+            okno.Owner = Application.Current.MainWindow;
             okno.Ukládání += UložitPololetí;
             okno.ShowDialog();
         }
@@ -156,7 +155,7 @@ namespace Známky.Stránky
         {
             // The dialog edits a copy, so cancelling leaves the original semester unchanged.
             Okna.ZadatPololetí okno = new Okna.ZadatPololetí(pololetí.Klon());      // Nové okno pracuje s klonem pololetí
-            okno.Owner = App.Current.MainWindow;
+            okno.Owner = Application.Current.MainWindow;
             okno.ShowInTaskbar = false;
             
             okno.Ukládání += delegate(object obj)
@@ -194,7 +193,7 @@ namespace Známky.Stránky
             // The main window title shows the selected semester, so it is refreshed after that
             // semester is edited.
             if (původní == data.VybranéPololetí)        // Aktualizovat záhlaví okna
-                ((Okna.HlavníOkno)App.Current.MainWindow).Aktualizace();
+                ((Okna.HlavníOkno)Application.Current.MainWindow).Aktualizace();
         }
     }
 }
