@@ -8,7 +8,7 @@ namespace Známky {
     /// <summary>
     /// Hlavní třída programu
     /// </summary>
-    class Známky : Application {
+    partial class Známky : Application {
 
         public Data.Data Data;
 
@@ -18,6 +18,8 @@ namespace Známky {
         }
 
         public Známky() {
+            InitializeComponent();
+
             // The first-term dialog closes before the main window exists, so the main window must
             // be shown inside its save handler or the app would exit.
             ShutdownMode = ShutdownMode.OnLastWindowClose;
