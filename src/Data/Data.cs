@@ -177,11 +177,11 @@ namespace Známky.Data
                 {
                     // Any failure in the load block ends up here, including a missing attribute, a
                     // bad number or date, or an unknown mark. Answering Yes replaces the file with
-                    // an empty one. No or Cancel shuts the application down.
+                    // an empty one. No or Cancel ends the program at once, as the data were not read.
                     if (MessageBox.Show("Nepodařilo se přečíst datový soubor. Chcete jej přepsat?", "Potvrzení", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         VyprázdnitData();
                     else
-                        Application.Current.Shutdown();
+                        Environment.Exit(0);
                 }
             }
             else

@@ -200,6 +200,7 @@ namespace Známky.Stránky
         private void PřejmenováníPředmětu(Data.Předmět předmět, string novýNázev)
         {
             předmět.Název = novýNázev;
+            data.Uložit();
             Aktualizace();
         }
 
