@@ -32,9 +32,9 @@ namespace Známky.Stránky
             var záhlaví = new List<ZáhlavíTabulky>();
             záhlaví.Add(new ZáhlavíTabulky("Předmět", new GridLength(1, GridUnitType.Star),
                 System.Windows.HorizontalAlignment.Left, true));
-            záhlaví.Add(new ZáhlavíTabulky("Známek", new GridLength(80)));
-            záhlaví.Add(new ZáhlavíTabulky("Průměr", new GridLength(80)));
-            záhlaví.Add(new ZáhlavíTabulky("Za měsíc", new GridLength(86)));
+            záhlaví.Add(new ZáhlavíTabulky("Známek", new GridLength(80), System.Windows.HorizontalAlignment.Center, true));
+            záhlaví.Add(new ZáhlavíTabulky("Průměr", new GridLength(80), System.Windows.HorizontalAlignment.Center, true));
+            záhlaví.Add(new ZáhlavíTabulky("Za měsíc", new GridLength(86), System.Windows.HorizontalAlignment.Center, true));
             záhlaví.Add(new ZáhlavíTabulky("Akce", new GridLength(52), System.Windows.HorizontalAlignment.Center, false));
 
             tabulka = new Tabulka.Tabulka(záhlaví, null, "V tomto pololetí nejsou žádné předměty.");

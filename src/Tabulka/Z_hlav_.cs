@@ -34,7 +34,7 @@ namespace Známky.Tabulka
             set;
         }
 
-        public ZáhlavíTabulky(string název, GridLength šířka, HorizontalAlignment zarovnání = HorizontalAlignment.Center, bool řaditelné = true)
+        public ZáhlavíTabulky(string název, GridLength šířka, HorizontalAlignment zarovnání, bool řaditelné = false)
         {
             Název = název;
             Šířka = šířka;
