@@ -311,7 +311,7 @@ namespace Známky.Data
             try
             {
                 // The file is rewritten from scratch, so anything not held in these lists is lost.
-                System.Xml.XmlTextWriter xmlZapis = new System.Xml.XmlTextWriter(cesta, System.Text.Encoding.UTF8);
+                using System.Xml.XmlTextWriter xmlZapis = new System.Xml.XmlTextWriter(cesta, System.Text.Encoding.UTF8);
                 xmlZapis.Formatting = System.Xml.Formatting.Indented;
                 xmlZapis.WriteStartDocument();
                 xmlZapis.WriteStartElement("ProgramZnamky");

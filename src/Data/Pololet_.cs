@@ -240,13 +240,11 @@ namespace Známky.Data {
                 // grade 10 days old keeps 80 % of its weight.
                 foreach (Známka z in předměty[předmět]) {
                     if (z.Datum <= doData) {
-                        // For grades older than 100 / ztráta days hmota turns negative and is
-                        // still summed.
-                        double hmota = (100 - ztráta * (doData - z.Datum).Days) / 100;
+                        // Grades at least 100 / ztráta days old keep no weight.
+                        double hmota = Math.Max(0, (100 - ztráta * (doData - z.Datum).Days) / 100);
                         hodnota += Data.HodnotyZnámek[z.HodnotaZnámky] * ((double)z.Důležitost / 100) * hmota;
                         důležitost += ((double)z.Důležitost / 100) * hmota;
-                        // Exact zero is detected only on the day hmota reaches 0, e.g. day 50 with
-                        // ztráta 2.
+                        // Zero weight, e.g. from day 50 on with ztráta 2.
                         if (hmota == 0) {
                             kolemNuly = true;
                         }
@@ -255,7 +253,7 @@ namespace Známky.Data {
                 if (důležitost != 0) {
                     return Math.Round(hodnota / důležitost, desMísta);
                 } else if (kolemNuly) {
-                    // When every counted weight cancels out, the earliest grade's value is used
+                    // When every counted weight is zero, the earliest grade's value is used
                     // instead of dividing by zero.
                     return Data.HodnotyZnámek[PrvníZnámka(předmět).HodnotaZnámky];
                 }
@@ -299,7 +297,7 @@ namespace Známky.Data {
             foreach (Předmět p in předměty.Keys) {
                 foreach (Známka z in předměty[p]) {
                     if (z.Datum <= doData) {
-                        double hmota = (100 - ztráta * (doData - z.Datum).Days) / 100;
+                        double hmota = Math.Max(0, (100 - ztráta * (doData - z.Datum).Days) / 100);
                         hodnota += Data.HodnotyZnámek[z.HodnotaZnámky] * ((double)z.Důležitost / 100) * hmota;
                         důležitost += ((double)z.Důležitost / 100) * hmota;
                         if (hmota == 0) {

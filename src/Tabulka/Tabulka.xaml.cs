@@ -392,9 +392,8 @@ namespace Známky.Tabulka
         {
             var řádek = obj as ŘádekTabulky;
 
-            // Only rows currently in the table can be marked; the same row can be added more than
-            // once.
-            if (řádky.Contains(řádek))
+            // Only rows currently in the table can be marked, each once.
+            if (řádky.Contains(řádek) && !označenéŘádky.Contains(řádek))
             {
                 označenéŘádky.Add(řádek);
 
