@@ -57,14 +57,14 @@ namespace Známky.Stránky
 			// are none.
 			foreach (KeyValuePair<Předmět, Známka> t in data.VybranéPololetí.Známky().OrderByDescending(z => z.Value.Datum).Take(5))
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
-				ŘádekTabulky t1 = new ŘádekTabulky(øádek);
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
+				ŘádekTabulky t1 = new ŘádekTabulky(řádek);
 				// The date is written as day.month.year without zero padding, e.g. 5.3.2014.
-				øádek.Add("Datum", new BuňkaTabulky(string.Format("{0}.{1}.{2}", t.Value.Datum.Day, t.Value.Datum.Month, t.Value.Datum.Year)));
-				øádek.Add("Předmět", new BuňkaTabulky(t.Key.Název));
+				řádek.Add("Datum", new BuňkaTabulky(string.Format("{0}.{1}.{2}", t.Value.Datum.Day, t.Value.Datum.Month, t.Value.Datum.Year)));
+				řádek.Add("Předmět", new BuňkaTabulky(t.Key.Název));
 				// HodnotyZnámek maps the grade's text to a numeric value, and that number decides
 				// the colour.
-				øádek.Add("Známka", new BuňkaTabulky(new BarevnýText(t.Value.HodnotaZnámky, Data.Data.BarvaZnámky(Data.Data.HodnotyZnámek[t.Value.HodnotaZnámky]))));
+				řádek.Add("Známka", new BuňkaTabulky(new BarevnýText(t.Value.HodnotaZnámky, Data.Data.BarvaZnámky(Data.Data.HodnotyZnámek[t.Value.HodnotaZnámky]))));
 				nejnovějšíZnámkyŘádky.Add(t1);
 			}
 			nejnovějšíZnámkyTabulka.Řádky = nejnovějšíZnámkyŘádky;
@@ -78,15 +78,15 @@ namespace Známky.Stránky
 				new List<ŘádekTabulky>(), string.Empty);
 			List<ŘádekTabulky> statistikyŘádky = new List<ŘádekTabulky>();
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
 				// Cells are keyed by the header name, so the empty key fills the first, unnamed
 				// column.
-				øádek.Add(string.Empty, new BuňkaTabulky("Pololetí"));
-				øádek.Add("Počet", new BuňkaTabulky(data.Pololetí.Count));
-				statistikyŘádky.Add(new ŘádekTabulky(øádek));
-				øádek = new Dictionary<string, BuňkaTabulky>();
-				øádek.Add(string.Empty, new BuňkaTabulky("Předměty"));
-				øádek.Add("Počet", new BuňkaTabulky(data.Předměty.Count));
+				řádek.Add(string.Empty, new BuňkaTabulky("Pololetí"));
+				řádek.Add("Počet", new BuňkaTabulky(data.Pololetí.Count));
+				statistikyŘádky.Add(new ŘádekTabulky(řádek));
+				řádek = new Dictionary<string, BuňkaTabulky>();
+				řádek.Add(string.Empty, new BuňkaTabulky("Předměty"));
+				řádek.Add("Počet", new BuňkaTabulky(data.Předměty.Count));
 				// This counts subject entries across every term, so one subject taught in two
 				// terms counts twice.
 				int počet = 0;
@@ -94,19 +94,19 @@ namespace Známky.Stránky
 				{
 					počet += p.Předměty.Count;
 				}
-				øádek.Add("Přepočet", new BuňkaTabulky(Math.Round((double)počet / (double)data.Pololetí.Count, 1) + " na pololetí"));
-				statistikyŘádky.Add(new ŘádekTabulky(øádek));
-				øádek = new Dictionary<string, BuňkaTabulky>();
-				øádek.Add(string.Empty, new BuňkaTabulky("Známky"));
+				řádek.Add("Přepočet", new BuňkaTabulky(Math.Round((double)počet / (double)data.Pololetí.Count, 1) + " na pololetí"));
+				statistikyŘádky.Add(new ŘádekTabulky(řádek));
+				řádek = new Dictionary<string, BuňkaTabulky>();
+				řádek.Add(string.Empty, new BuňkaTabulky("Známky"));
 				počet = 0;
 				foreach (Data.Pololetí p in data.Pololetí)
 				{
 					počet += p.Známky().Count;
 				}
-				øádek.Add("Počet", new BuňkaTabulky(počet));
+				řádek.Add("Počet", new BuňkaTabulky(počet));
 				// With zero subjects the per-subject rate shows "0" instead of dividing by zero.
-				øádek.Add("Přepočet", new BuňkaTabulky((data.Předměty.Count != 0 ? Math.Round((double)počet / (double)data.Předměty.Count, 1).ToString() : "0") + " na předmět"));
-				statistikyŘádky.Add(new ŘádekTabulky(øádek));
+				řádek.Add("Přepočet", new BuňkaTabulky((data.Předměty.Count != 0 ? Math.Round((double)počet / (double)data.Předměty.Count, 1).ToString() : "0") + " na předmět"));
+				statistikyŘádky.Add(new ŘádekTabulky(řádek));
 			}
 			statistikyTabulka.Řádky = statistikyŘádky;
 			statistiky.Children.Add(statistikyTabulka);
@@ -126,12 +126,12 @@ namespace Známky.Stránky
 			// display precision still order correctly, while the displayed value uses 2.
 			foreach (Předmět p in data.VybranéPololetí.Předměty.Keys.Where(p => data.VybranéPololetí.Průměr(p, 15) != 6).OrderBy(p => data.VybranéPololetí.Průměr(p, 15)).Take(4))
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
-				ŘádekTabulky t = new ŘádekTabulky(øádek);
-				øádek.Add("Předmět", new BuňkaTabulky(p.Název));
-				øádek.Add("Známek", new BuňkaTabulky(data.VybranéPololetí.Předměty[p].Count));
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
+				ŘádekTabulky t = new ŘádekTabulky(řádek);
+				řádek.Add("Předmět", new BuňkaTabulky(p.Název));
+				řádek.Add("Známek", new BuňkaTabulky(data.VybranéPololetí.Předměty[p].Count));
 				double průměr = data.VybranéPololetí.Průměr(p, 2);
-				øádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
+				řádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
 				předmětyŘádky.Add(t);
 			}
 			nejlepšíPrůměrTabulka.Řádky = předmětyŘádky;
@@ -144,12 +144,12 @@ namespace Známky.Stránky
 			// averages come first.
 			foreach (Předmět p in data.VybranéPololetí.Předměty.Keys.Where(p => data.VybranéPololetí.Průměr(p, 15) != 6).OrderByDescending(p => data.VybranéPololetí.Průměr(p, 15)).Take(4))
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
-				ŘádekTabulky t = new ŘádekTabulky(øádek);
-				øádek.Add("Předmět", new BuňkaTabulky(p.Název));
-				øádek.Add("Známek", new BuňkaTabulky(data.VybranéPololetí.Předměty[p].Count));
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
+				ŘádekTabulky t = new ŘádekTabulky(řádek);
+				řádek.Add("Předmět", new BuňkaTabulky(p.Název));
+				řádek.Add("Známek", new BuňkaTabulky(data.VybranéPololetí.Předměty[p].Count));
 				double průměr = data.VybranéPololetí.Průměr(p, 2);
-				øádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
+				řádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
 				předmětyŘádky.Add(t);
 			}
 			nejhoršíPrůměrTabulka.Řádky = předmětyŘádky;
@@ -173,11 +173,11 @@ namespace Známky.Stránky
 																	(data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) != 6 && data.VybranéPololetí.Průměr(p, 15) - data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) < 0)))
 				.OrderBy(p => data.VybranéPololetí.PrvníZnámka(p).Datum < (DateTime.Now - TimeSpan.FromDays(30)) ? data.VybranéPololetí.Průměr(p, 15) - data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) : (data.VybranéPololetí.Průměr(p, 15) - Data.Data.HodnotyZnámek[data.VybranéPololetí.PrvníZnámka(p).HodnotaZnámky])).Take(3))
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
-				ŘádekTabulky t = new ŘádekTabulky(øádek);
-				øádek.Add("Předmět", new BuňkaTabulky(p.Název));
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
+				ŘádekTabulky t = new ŘádekTabulky(řádek);
+				řádek.Add("Předmět", new BuňkaTabulky(p.Název));
 				double průměr = data.VybranéPololetí.Průměr(p, 2);
-				øádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
+				řádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
 				double zlepšení = 0;
 				if (data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) == 6)
 				{
@@ -189,7 +189,7 @@ namespace Známky.Stránky
 				}
 				// The difference is already negative here, so it prints with its own minus sign.
 				// It is coloured like a grade of 1.
-				øádek.Add("Za měsíc", new BuňkaTabulky(new BarevnýText(zlepšení.ToString(), Data.Data.BarvaZnámky(1))));
+				řádek.Add("Za měsíc", new BuňkaTabulky(new BarevnýText(zlepšení.ToString(), Data.Data.BarvaZnámky(1))));
 				předmětyŘádky.Add(t);
 			}
 			největšíZlepšeníTabulka.Řádky = předmětyŘádky;
@@ -209,11 +209,11 @@ namespace Známky.Stránky
 																	(data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) != 6 && data.VybranéPololetí.Průměr(p, 15) - data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) > 0)))
 				.OrderByDescending(p => data.VybranéPololetí.PrvníZnámka(p).Datum < (DateTime.Now - TimeSpan.FromDays(30)) ? data.VybranéPololetí.Průměr(p, 15) - data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) : (data.VybranéPololetí.Průměr(p, 15) - Data.Data.HodnotyZnámek[data.VybranéPololetí.PrvníZnámka(p).HodnotaZnámky])).Take(3))
 			{
-				Dictionary<string, BuňkaTabulky> øádek = new Dictionary<string, BuňkaTabulky>();
-				ŘádekTabulky t = new ŘádekTabulky(øádek);
-				øádek.Add("Předmět", new BuňkaTabulky(p.Název));
+				Dictionary<string, BuňkaTabulky> řádek = new Dictionary<string, BuňkaTabulky>();
+				ŘádekTabulky t = new ŘádekTabulky(řádek);
+				řádek.Add("Předmět", new BuňkaTabulky(p.Název));
 				double průměr = data.VybranéPololetí.Průměr(p, 2);
-				øádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
+				řádek.Add("Průměr", new BuňkaTabulky(new BarevnýText(průměr.ToString(), Data.Data.BarvaZnámky(průměr))));
 				double zhoršení = 0;
 				if (data.VybranéPololetí.Průměr(p, DateTime.Now - TimeSpan.FromDays(30), 15, 0) == 6)
 				{
@@ -225,7 +225,7 @@ namespace Známky.Stránky
 				}
 				// The difference is positive here, so "+" is added by hand. It is coloured like a
 				// grade of 5.
-				øádek.Add("Za měsíc", new BuňkaTabulky(new BarevnýText("+" + zhoršení.ToString(), Data.Data.BarvaZnámky(5))));
+				řádek.Add("Za měsíc", new BuňkaTabulky(new BarevnýText("+" + zhoršení.ToString(), Data.Data.BarvaZnámky(5))));
 				předmětyŘádky.Add(t);
 			}
 			největšíZhoršeníTabulka.Řádky = předmětyŘádky;
