@@ -448,9 +448,9 @@ namespace Známky.Data
             // marks. For example, 2.5 gives R = 16 + (232 - 16) * 0.5 = 124 and G = 216 + (194 -
             // 216) * 0.5 = 205. A falling channel such as G only subtracts a fraction of the gap,
             // so the result stays within 0 to 255.
-            vysl.R = (byte)((byte)(barvyZnámek[celá].R + (barvyZnámek[další].R - barvyZnámek[celá].R) * částečná));
-            vysl.G = (byte)((byte)(barvyZnámek[celá].G + (barvyZnámek[další].G - barvyZnámek[celá].G) * částečná));
-            vysl.B = (byte)((byte)(barvyZnámek[celá].B + (barvyZnámek[další].B - barvyZnámek[celá].B) * částečná));
+            vysl.R = (byte)(barvyZnámek[celá].R + (barvyZnámek[další].R - barvyZnámek[celá].R) * částečná);
+            vysl.G = (byte)(barvyZnámek[celá].G + (barvyZnámek[další].G - barvyZnámek[celá].G) * částečná);
+            vysl.B = (byte)(barvyZnámek[celá].B + (barvyZnámek[další].B - barvyZnámek[celá].B) * částečná);
 
             return vysl;
         }

@@ -139,7 +139,7 @@ namespace Známky.Data {
                     return p;
                 }
             }
-            return null!;
+            return null;
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace Známky.Data {
         /// </summary>
         /// <param name="filtr">Jeden předmět pro který se mají známky vrátit</param>
         /// <returns>List<KeyValuePair<Předmět, Známka>></returns>
-        public List<KeyValuePair<Předmět, Známka>> Známky(Předmět filtr = null!) {
+        public List<KeyValuePair<Předmět, Známka>> Známky(Předmět filtr = null) {
             List<KeyValuePair<Předmět, Známka>> známky = new();
             foreach (var p in předměty) {
                 // A null filter returns grades of all subjects as subject–grade pairs.
@@ -390,7 +390,7 @@ namespace Známky.Data {
         /// <param name="předmět">Předmět</param>
         /// <param name="den">Den</param>
         /// <returns>List<Známka></returns>
-        public object DenníZnámky(Předmět předmět, DateTime den) {
+        public List<Známka> DenníZnámky(Předmět předmět, DateTime den) {
             List<Známka> známky = new();
             foreach (Známka z in předměty[předmět]) {
                 // Exact DateTime equality, so grades match only if stored with the same time of
@@ -407,11 +407,11 @@ namespace Známky.Data {
         /// </summary>
         /// <param name="den">Den</param>
         /// <returns>Dictionary<Předmět, List<Známka>></returns>
-        public object DenníZnámky(DateTime den) {
+        public Dictionary<Předmět, List<Známka>> DenníZnámky(DateTime den) {
             Dictionary<Předmět, List<Známka>> známky = new();
             foreach (Předmět p in předměty.Keys) {
                 // Every subject appears, with an empty list when nothing was graded that day.
-                známky.Add(p, (List<Známka>)DenníZnámky(p, den));
+                známky.Add(p, DenníZnámky(p, den));
             }
             return známky;
         }

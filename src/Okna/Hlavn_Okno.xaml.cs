@@ -81,27 +81,27 @@ namespace Známky.Okna
                 switch (text)
                 {
                     case "Přehled":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Přehled(data));
+                        vykreslení.Children.Add(new Stránky.Přehled(data));
                         break;
 
                     case "Předměty":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Předměty(data));
+                        vykreslení.Children.Add(new Stránky.Předměty(data));
                         break;
 
                     case "Pololetí":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Pololetí(data));
+                        vykreslení.Children.Add(new Stránky.Pololetí(data));
                         break;
 
                     case "Známky":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Známky(data, null));
+                        vykreslení.Children.Add(new Stránky.Známky(data, null));
                         break;
 
                     case "Grafy":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Grafy.Grafy(data));
+                        vykreslení.Children.Add(new Stránky.Grafy.Grafy(data));
                         break;
 
                     case "Nápověda":
-                        vykreslení.Children.Add(new global::Známky.Stránky.Nápověda());
+                        vykreslení.Children.Add(new Stránky.Nápověda());
                         break;
                 }
             }

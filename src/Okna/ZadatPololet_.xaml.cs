@@ -76,7 +76,7 @@ namespace Známky.Okna {
             string f = string.Empty;
             int délka = 0;
             foreach (char c in t.Text) {
-                if (délka < 4 && c >= (char)48 && c < (char)58) {
+                if (délka < 4 && c >= '0' && c <= '9') {
                     f += c;
                     délka++;
                 }
@@ -132,7 +132,7 @@ namespace Známky.Okna {
         private void ZmáčknutaKlávesa(object sender, KeyEventArgs e) {
             if (e.Key == Key.Return) {
                 // Sender is unused by Uložit, so null is passed.
-                Uložit(null!, EventArgs.Empty);
+                Uložit(null, EventArgs.Empty);
             }
         }
         

@@ -24,7 +24,6 @@ namespace Známky.Okna
         /// matching its name against the combo box text.
         /// </summary>
         public ZadatZnámku(object objData, object objPředmět = null)
-            : base()
         {
             InitializeComponent();
             data = (Data.Data)objData;
@@ -51,7 +50,6 @@ namespace Známky.Okna
         /// nothing selected.
         /// </summary>
         public ZadatZnámku(object objData, object objPředmět, object objZnámka)
-            : base()
         {
             InitializeComponent();
             data = (Data.Data)objData;

@@ -178,7 +178,7 @@ namespace Známky.Stránky
 
 
         // Otevře okno s výzvou k přejmenování předmětu
-        private void PřejmenovatPředmět(global::Známky.Data.Předmět předmět)
+        private void PřejmenovatPředmět(Data.Předmět předmět)
         {
             var okno = new VrátitŘetězec("Přejmenovat předmět", "Zadejte nový název předmětu:", "Změnit", předmět.Název);
 

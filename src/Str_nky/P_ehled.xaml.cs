@@ -94,7 +94,7 @@ namespace Známky.Stránky
 				{
 					počet += p.Předměty.Count;
 				}
-				řádek.Add("Přepočet", new BuňkaTabulky(Math.Round((double)počet / (double)data.Pololetí.Count, 1) + " na pololetí"));
+				řádek.Add("Přepočet", new BuňkaTabulky(Math.Round((double)počet / data.Pololetí.Count, 1) + " na pololetí"));
 				statistikyŘádky.Add(new ŘádekTabulky(řádek));
 				řádek = new Dictionary<string, BuňkaTabulky>();
 				řádek.Add(string.Empty, new BuňkaTabulky("Známky"));
@@ -105,7 +105,7 @@ namespace Známky.Stránky
 				}
 				řádek.Add("Počet", new BuňkaTabulky(počet));
 				// With zero subjects the per-subject rate shows "0" instead of dividing by zero.
-				řádek.Add("Přepočet", new BuňkaTabulky((data.Předměty.Count != 0 ? Math.Round((double)počet / (double)data.Předměty.Count, 1).ToString() : "0") + " na předmět"));
+				řádek.Add("Přepočet", new BuňkaTabulky((data.Předměty.Count != 0 ? Math.Round((double)počet / data.Předměty.Count, 1).ToString() : "0") + " na předmět"));
 				statistikyŘádky.Add(new ŘádekTabulky(řádek));
 			}
 			statistikyTabulka.Řádky = statistikyŘádky;

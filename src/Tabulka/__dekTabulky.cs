@@ -19,7 +19,7 @@ namespace Známky.Tabulka {
         /// null.
         /// </summary>
         public ŘádekTabulky(object buňky, bool kliknutelné = false) {
-            this.buňky = (buňky as Dictionary<string, BuňkaTabulky>)!;
+            this.buňky = buňky as Dictionary<string, BuňkaTabulky>;
             this.kliknutelné = kliknutelné;
         }
 

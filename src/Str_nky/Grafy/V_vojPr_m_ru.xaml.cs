@@ -145,10 +145,10 @@ namespace Známky.Stránky.Grafy {
 						string dolníÚdaj = string.Empty;
 						Dictionary<Předmět, List<Známka>> nasnZnámky;
 						if (this.filtr == null) {
-							nasnZnámky = (Dictionary<Předmět, List<Známka>>)data.VybranéPololetí.DenníZnámky(kvp.Key);
+							nasnZnámky = data.VybranéPololetí.DenníZnámky(kvp.Key);
 						} else {
 							nasnZnámky = new Dictionary<Předmět, List<Známka>>();
-							nasnZnámky.Add(this.filtr, (List<Známka>)data.VybranéPololetí.DenníZnámky(this.filtr, kvp.Key));
+							nasnZnámky.Add(this.filtr, data.VybranéPololetí.DenníZnámky(this.filtr, kvp.Key));
 						}
 						foreach (KeyValuePair<Předmět, List<Známka>> kvp2 in nasnZnámky) {
 							if (kvp2.Value.Count != 0) {
