@@ -166,10 +166,9 @@ namespace Známky.Stránky
         private void UpravitZnámku(Data.Předmět předmět, Data.Známka známka)
         {
             ZadatZnámku upravit = new ZadatZnámku(data, předmět, známka) { ShowInTaskbar = false, Owner = Application.Current.MainWindow };
-            // The dialog's arguments are cast to subject and grade in that order, whatever the
-            // parameter names say.
-            upravit.Ukládání += new ZadatZnámku.Delegát(delegate (object upravenáZnámka, object upravenýPředmět){
-                ÚpravaZnámky(předmět, známka, (Data.Předmět)upravenáZnámka, (Data.Známka)upravenýPředmět);
+            // The dialog passes the subject first and the grade second.
+            upravit.Ukládání += new ZadatZnámku.Delegát(delegate (object upravenýPředmět, object upravenáZnámka){
+                ÚpravaZnámky(předmět, známka, (Data.Předmět)upravenýPředmět, (Data.Známka)upravenáZnámka);
             });
             upravit.ShowDialog();
         }
