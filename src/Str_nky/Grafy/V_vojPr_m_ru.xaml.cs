@@ -30,15 +30,15 @@ namespace Známky.Stránky.Grafy {
 			vykreslenéPrvky = new List<UIElement>();
 			vykreslenéSloupce = new List<ColumnDefinition>();
 			foreach (Předmět p in data.VybranéPololetí.Předměty.Keys.OrderBy(p => p.Název)) {
-				ComboBoxItem vpp = new ComboBoxItem();
-				vpp.Content = p.Název;
+				ComboBoxItem položka = new ComboBoxItem();
+				položka.Content = p.Název;
 				// Copied per iteration because older C# compilers share one foreach variable
 				// across all iterations. Without the copy, every item could draw the last subject.
 				Předmět odkazNaPředmět = p;
-				vpp.Selected += delegate {
+				položka.Selected += delegate {
 					VykreslitGraf(odkazNaPředmět);
 				};
-				podle.Items.Add(vpp);
+				podle.Items.Add(položka);
 			}
 			// The overall item is already selected in XAML, so its Selected handler never fires
 			// for the first draw.
@@ -64,19 +64,19 @@ namespace Známky.Stránky.Grafy {
 
 			this.filtr = (Předmět) filtr;
 			průměry = new Dictionary<DateTime, double>();
-			Známka p = this.filtr == null ? data.VybranéPololetí.PrvníZnámka() : data.VybranéPololetí.PrvníZnámka(this.filtr);
-			if (p != null) {
+			Známka prvníZnámka = this.filtr == null ? data.VybranéPololetí.PrvníZnámka() : data.VybranéPololetí.PrvníZnámka(this.filtr);
+			if (prvníZnámka != null) {
 				DateTime konec = DateTime.Today;
 				if (DateTime.Today > data.VybranéPololetí.Konec(false)) {
 					konec = data.VybranéPololetí.Konec(false);
 				}
-				for (DateTime datum = p.Datum; datum <= konec; datum = datum.AddDays(1)) {
+				for (DateTime datum = prvníZnámka.Datum; datum <= konec; datum = datum.AddDays(1)) {
 					if (this.filtr != null) {
 						// The slider percentage is spread over the charted span: 50 % over 100
 						// days passes 0.5. It is rounded the same way as the label in ZměnaZtráty.
-						průměry.Add(datum, data.VybranéPololetí.Průměr(this.filtr, datum, 15, Math.Round(sliderZtráty.Value)/(konec - p.Datum).Days));
+						průměry.Add(datum, data.VybranéPololetí.Průměr(this.filtr, datum, 15, Math.Round(sliderZtráty.Value)/(konec - prvníZnámka.Datum).Days));
 					} else {
-						průměry.Add(datum, data.VybranéPololetí.Průměr(datum, 15, Math.Round(sliderZtráty.Value)/(konec - p.Datum).Days));
+						průměry.Add(datum, data.VybranéPololetí.Průměr(datum, 15, Math.Round(sliderZtráty.Value)/(konec - prvníZnámka.Datum).Days));
 					}
 				}
 				if (průměry.Count > 1) {
@@ -97,9 +97,9 @@ namespace Známky.Stránky.Grafy {
 					gradient.GradientStops.Add(new GradientStop(Data.Data.BarvaZnámky(2), 0.75));
 					gradient.GradientStops.Add(new GradientStop(Data.Data.BarvaZnámky(1), 1));
 
-					int měsíčníZnEnum = 0;
+					int pořadíDne = 0;
 					foreach (KeyValuePair<DateTime, double> kvp in průměry) {
-						měsíčníZnEnum++;
+						pořadíDne++;
 						if (kvp.Key != konec) {
 							Polygon polygon = new Polygon();
 							polygon.Points.Add(new Point(1, 4));
@@ -116,14 +116,14 @@ namespace Známky.Stránky.Grafy {
 							polygon.Stretch = Stretch.Fill;
 							Grid.SetRow(polygon, 1);
 							Grid.SetRowSpan(polygon, 4);
-							Grid.SetColumn(polygon, měsíčníZnEnum);
+							Grid.SetColumn(polygon, pořadíDne);
 							graf.Children.Add(polygon);
 							vykreslenéPrvky.Add(polygon);
 						}
 
 						// N days get N-1 star columns, and the trailing column is added after the
 						// loop. Hit rectangles sit above the dots (40) and the marker (30).
-						if (měsíčníZnEnum != průměry.Count) {
+						if (pořadíDne != průměry.Count) {
 							ColumnDefinition cd = new ColumnDefinition();
 							cd.Width = new GridLength(1, GridUnitType.Star);
 							cd.MinWidth = 3;
@@ -135,7 +135,7 @@ namespace Známky.Stránky.Grafy {
 							r.MouseMove += PohybMyši;
 							r.MouseLeave += OdjetíMyši;
 							Panel.SetZIndex(r, 50);
-							Grid.SetColumn(r, měsíčníZnEnum);
+							Grid.SetColumn(r, pořadíDne);
 							Grid.SetRow(r, 1);
 							Grid.SetRowSpan(r, 5);
 							graf.Children.Add(r);
@@ -143,14 +143,14 @@ namespace Známky.Stránky.Grafy {
 						}
 
 						string dolníÚdaj = string.Empty;
-						Dictionary<Předmět, List<Známka>> nasnZnámky;
+						Dictionary<Předmět, List<Známka>> denníZnámky;
 						if (this.filtr == null) {
-							nasnZnámky = data.VybranéPololetí.DenníZnámky(kvp.Key);
+							denníZnámky = data.VybranéPololetí.DenníZnámky(kvp.Key);
 						} else {
-							nasnZnámky = new Dictionary<Předmět, List<Známka>>();
-							nasnZnámky.Add(this.filtr, data.VybranéPololetí.DenníZnámky(this.filtr, kvp.Key));
+							denníZnámky = new Dictionary<Předmět, List<Známka>>();
+							denníZnámky.Add(this.filtr, data.VybranéPololetí.DenníZnámky(this.filtr, kvp.Key));
 						}
-						foreach (KeyValuePair<Předmět, List<Známka>> kvp2 in nasnZnámky) {
+						foreach (KeyValuePair<Předmět, List<Známka>> kvp2 in denníZnámky) {
 							if (kvp2.Value.Count != 0) {
 								// This local string hides the field známky inside the block; the
 								// dot list below uses the field.
@@ -175,7 +175,7 @@ namespace Známky.Stránky.Grafy {
 
 						foreach (var hodnotaZnámky in Data.Data.HodnotyZnámek) {
 							int počet = 0;
-							foreach (List<Známka> seznam in nasnZnámky.Values) {
+							foreach (List<Známka> seznam in denníZnámky.Values) {
 								počet += seznam.Count(z => z.HodnotaZnámky == hodnotaZnámky.Key);
 							}
 							if (počet != 0) {
@@ -196,7 +196,7 @@ namespace Známky.Stránky.Grafy {
 								e.Fill = new SolidColorBrush(Data.Data.BarvaZnámky(hodnotaZnámky.Value));
 								e.Stroke = Brushes.White;
 								e.StrokeThickness = 1;
-								Grid.SetColumn(e, měsíčníZnEnum);
+								Grid.SetColumn(e, pořadíDne);
 								// Picks the row whose top line is the grade rounded up. 3 gives
 								// row 3; 2.5 also gives row 3 and is moved half a row down in
 								// ZměnaVelikosti.
@@ -210,7 +210,7 @@ namespace Známky.Stránky.Grafy {
 						}
 						// The boundary is drawn on the right edge of the previous column, where
 						// the 1st's point lies. The first day has no previous data column.
-						if (kvp.Key.Day == 1 && měsíčníZnEnum != 1) {
+						if (kvp.Key.Day == 1 && pořadíDne != 1) {
 							Line l = new Line();
 							l.Width = 1;
 							l.Stretch = Stretch.Fill;
@@ -219,7 +219,7 @@ namespace Známky.Stránky.Grafy {
 							l.HorizontalAlignment = HorizontalAlignment.Right;
 							l.VerticalAlignment = VerticalAlignment.Top;
 							Grid.SetRow(l,6);
-							Grid.SetColumn(l, měsíčníZnEnum - 1);
+							Grid.SetColumn(l, pořadíDne - 1);
 							graf.Children.Add(l);
 							vykreslenéPrvky.Add(l);
 
@@ -229,7 +229,7 @@ namespace Známky.Stránky.Grafy {
 							l2.Stroke = new SolidColorBrush(Color.FromRgb(190, 190, 190));
 							l2.Y2 = 1;
 							l2.HorizontalAlignment = HorizontalAlignment.Right;
-							Grid.SetColumn(l2, měsíčníZnEnum - 1);
+							Grid.SetColumn(l2, pořadíDne - 1);
 							Grid.SetRow(l2, 1);
 							Grid.SetRowSpan(l2, 5);
 							Panel.SetZIndex(l2, 2);
@@ -237,29 +237,29 @@ namespace Známky.Stránky.Grafy {
 							vykreslenéPrvky.Add(l2);
 						}
 
-						if (kvp.Key.Day == 1 || měsíčníZnEnum == průměry.Count) {
-							if (měsíčníZnEnum != 1) {
+						if (kvp.Key.Day == 1 || pořadíDne == průměry.Count) {
+							if (pořadíDne != 1) {
 								// The label is for the month that just ended: the previous day, or
 								// the last day itself when it is not the 1st.
-								DateTime block = měsíčníZnEnum == průměry.Count && kvp.Key.Day != 1 ? kvp.Key : kvp.Key - TimeSpan.FromDays(1);
-								int měsíčníZn = block.Day;
+								DateTime posledníDen = pořadíDne == průměry.Count && kvp.Key.Day != 1 ? kvp.Key : kvp.Key - TimeSpan.FromDays(1);
+								int dnůVMěsíci = posledníDen.Day;
 								// In the first grade's month, only days from the first grade
 								// onward have columns. A first grade on the 10th of a 31-day month
 								// gives 22.
-								if ((kvp.Key - TimeSpan.FromDays(1)).Month == p.Datum.Month) {
-									měsíčníZn -= p.Datum.Day - 1;
+								if ((kvp.Key - TimeSpan.FromDays(1)).Month == prvníZnámka.Datum.Month) {
+									dnůVMěsíci -= prvníZnámka.Datum.Day - 1;
 								}
-								if (měsíčníZn >= 1) {
-									TextNaStřed měsíc = new TextNaStřed(JménoMěsíce(block.Month));
+								if (dnůVMěsíci >= 1) {
+									TextNaStřed měsíc = new TextNaStřed(JménoMěsíce(posledníDen.Month));
 									měsíc.Margin = new Thickness(2, -5, 1, 0);
-									Grid.SetColumnSpan(měsíc, měsíčníZn);
+									Grid.SetColumnSpan(měsíc, dnůVMěsíci);
 									// The label starts at that month's day-1 column, clamped to 1
 									// for the first month. On the last day it shifts by one,
-									// because block is then the current day.
-									int sloupec = měsíčníZnEnum - block.Day;
+									// because posledníDen is then the current day.
+									int sloupec = pořadíDne - posledníDen.Day;
 									if (sloupec < 1) {
 										sloupec = 1;
-									} else if (měsíčníZnEnum == průměry.Count) {
+									} else if (pořadíDne == průměry.Count) {
 										sloupec++;
 									}
 									if (sloupec != graf.ColumnDefinitions.Count) {
