@@ -100,10 +100,10 @@ namespace Známky.Okna
 
                 while (totoPololetí.SelectedItems.Count != 0)
                 {
-                    ListBoxItem polozkaPololtei = totoPololetí.SelectedItems[0] as ListBoxItem;
-                    polozkaPololtei.IsSelected = false;
-                    totoPololetí.Items.Remove(polozkaPololtei);
-                    data.OdebratPředmět(data.PředmětPodleNázvu(polozkaPololtei.Content as string), false);
+                    ListBoxItem polozkaPololeti = totoPololetí.SelectedItems[0] as ListBoxItem;
+                    polozkaPololeti.IsSelected = false;
+                    totoPololetí.Items.Remove(polozkaPololeti);
+                    data.OdebratPředmět(data.PředmětPodleNázvu(polozkaPololeti.Content as string), false);
                 }
 
                 data.Uložit();

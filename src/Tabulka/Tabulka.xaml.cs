@@ -40,7 +40,7 @@ namespace Známky.Tabulka
 
 
         // Vlastnost - Směr zařazení
-        private bool směrZaření;
+        private bool směrZařazení;
 
 
         // Vlastnost - Šipka označující směr zařazení
@@ -160,7 +160,7 @@ namespace Známky.Tabulka
 
             if (řaditPodle != null)
             {
-                if (směrZaření)
+                if (směrZařazení)
                 {
                     // Sort keys come from each cell's Hodnota; every row must have a cell for the
                     // sort column, or the lookup throws.
@@ -325,9 +325,9 @@ namespace Známky.Tabulka
             // given.
             if (řaditPodle == podle)
             {
-                směrZaření = směr == null ? !směrZaření : (bool)směr;
+                směrZařazení = směr == null ? !směrZařazení : (bool)směr;
 
-                šipka.Style = (Style)FindResource((směr == null && směrZaření) || (směr != null && (bool)směr) ?
+                šipka.Style = (Style)FindResource((směr == null && směrZařazení) || (směr != null && (bool)směr) ?
                     "šipkaDolů" : "šipkaNahoru");
             }
             else
@@ -343,7 +343,7 @@ namespace Známky.Tabulka
                 řaditPodle = podle;
 
                 // A new sort column starts ascending unless a direction is given.
-                směrZaření = směr == null ? true : (bool)směr;
+                směrZařazení = směr == null ? true : (bool)směr;
 
                 (zobrazeníZáhlaví.Children[záhlaví.IndexOf(podle)] as Grid)
                     .Children.Add(šipka);
