@@ -118,9 +118,9 @@ namespace Známky.Okna
             // The default date is today when today falls inside the allowed range, otherwise the
             // semester's first or last day, so the picker never opens on a blocked date.
             if (DateTime.Today < začátekLetníchPrázdnin)
-                datum.Text = (data.VybranéPololetí.Číslo == 1 ? new DateTime(data.VybranéPololetí.Rok, 9, 1) : new DateTime(data.VybranéPololetí.Rok + 1, 2, 1)).ToString();
+                datum.Text = data.VybranéPololetí.Začátek().ToString();
             else if (DateTime.Today > koniecPoslední)
-                datum.Text = (data.VybranéPololetí.Číslo == 1 ? new DateTime(data.VybranéPololetí.Rok + 1, 1, 31) : new DateTime(data.VybranéPololetí.Rok + 1, 6, 30)).ToString();
+                datum.Text = data.VybranéPololetí.Konec(false).ToString();
             else
                 datum.Text = DateTime.Today.ToString();
 
